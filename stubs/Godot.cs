@@ -337,7 +337,7 @@ namespace Godot
 
 		private static string Global(string path)
 		{
-			var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "godot", "app_userdata", "Game");
+			var folder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.DoNotVerify), "godot", "app_userdata", "Game");
 			return path.Replace("user://", folder + "/");
 		}
 
