@@ -33,19 +33,19 @@ public static class Start
 		scene.AddChild(bird);
 		for (int i = 1; i <= 3; i++)
 		{
-			// A tube's gap is 240 px tall around its position, with the Hitbox in it.
+			// A tube's gap is 300 px tall around its position, with the Hitbox in it.
 			var tube = new Tube { Name = "Tube" + i, Position = new Vector2(500 + 700 * i, 0) };
-			Box(tube, "Top", -1120, 100, 2000);
-			Box(tube, "Bottom", 1120, 100, 2000);
+			Box(tube, "Top", -1150, 100, 2000);
+			Box(tube, "Bottom", 1150, 100, 2000);
 			var area = new Area2D { Name = "Area2D" };
-			Box(area, "Hitbox", 0, 20, 240).AddChild(new AnimatedSprite2D { Name = "PortalAnim", Animation = "NoneEffect" });
+			Box(area, "Hitbox", 0, 20, 300).AddChild(new AnimatedSprite2D { Name = "PortalAnim", Animation = "NoneEffect" });
 			area.BodyEntered += tube.ScoreUP;
 			tube.AddChild(area);
 			scene.AddChild(tube);
 		}
-		scene.AddChild(new Fpbg { Name = "Fpbg", Position = new Vector2(960, 324) });
-		scene.AddChild(new Fpbg { Name = "Fpbg2", Position = new Vector2(2880, 324) });
-		var barrier = new StaticBody2D { Name = "Barrier2", Position = new Vector2(960, 680) };
+		scene.AddChild(new Fpbg { Name = "Fpbg", Position = new Vector2(960, 540) });
+		scene.AddChild(new Fpbg { Name = "Fpbg2", Position = new Vector2(2880, 540) });
+		var barrier = new StaticBody2D { Name = "Barrier2", Position = new Vector2(960, 1032) };
 		Box(barrier, "Shape", 0, 4000, 64);
 		scene.AddChild(barrier);
 

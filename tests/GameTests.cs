@@ -6,14 +6,14 @@ using Xunit;
 /// <summary>
 /// Each test builds the game as the start does, with user:// in a new temporary folder.
 /// </summary>
-public class GameTests
+public class GameTests : IDisposable
 {
+	private readonly string data = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 	private readonly string save;
 	private SceneTree tree;
 
 	public GameTests()
 	{
-		var data = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 		Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
 		save = Path.Combine(data, "godot", "app_userdata", "Game", "bestscore.save");
 		StaticHolder.BestScore = 0;
@@ -22,12 +22,30 @@ public class GameTests
 		tree = Start.Build();
 	}
 
+	public void Dispose()
+	{
+		if (Directory.Exists(data)) Directory.Delete(data, true);
+	}
+
 	private T Get<T>(string path) where T : Node => tree.CurrentScene.GetNode<T>(path);
 
 	private void Do(params string[] commands)
 	{
 		foreach (var command in commands)
 			Start.Run(tree, command);
+	}
+
+	// Rolls the tube's portal until it has the effect, then puts its gap on the bird for five frames.
+	private void Pass(string name, string effect)
+	{
+		var tube = Get<Tube>(name);
+		while (Get<AnimatedSprite2D>(name + "/Area2D/Hitbox/PortalAnim").Animation != effect)
+		{
+			tube.Position = new Vector2(-100, 0);
+			tube._PhysicsProcess(0);
+		}
+		tube.Position = Get<Bird>("Bird").Position + new Vector2(40, 0);
+		Do("5");
 	}
 
 	[Fact]
@@ -53,7 +71,7 @@ public class GameTests
 		Do("Click", "1", "2");
 		Assert.Equal(958, fpbg.Position.X);
 		StaticHolder.ChangeSpeedValue = 2;
-		fpbg.Position = new Vector2(-956, 324);
+		fpbg.Position = new Vector2(-956, 540);
 		Do("2");
 		Assert.Equal(2880, fpbg.Position.X);
 	}
@@ -112,5 +130,101 @@ public class GameTests
 		Assert.Equal("4", Get<Label>("UI/BestScore").Text);
 		Assert.True(Start.Run(tree, "1"));
 		Assert.False(Start.Run(tree, "ExitButton"));
+	}
+
+	[Fact]
+	public void BirdFallsUnderDoubledGravityAndClicksThrowItUpWithinTheSpeedLimit()
+	{
+		var bird = Get<Bird>("Bird");
+		Do("Click", "1", "10");
+		Assert.Equal(1960 * 10 / 60f, bird.Velocity.Y, 2);
+		Assert.True(bird.Position.Y > 300);
+		Do("Click", "1", "Click", "1");
+		Assert.Equal(-Bird.MaxSpeed, bird.Velocity.Y);
+		Do("70");
+		Assert.Equal(Bird.MaxSpeed, bird.Velocity.Y);
+	}
+
+	[Fact]
+	public void TubesScrollAndComeBackWithAPortalPickedByTheWeights()
+	{
+		var tube = Get<Tube>("Tube1");
+		var seen = new System.Collections.Generic.HashSet<string>();
+		int none = 0;
+		Do("Click", "1", "1");
+		Assert.Equal(1194, tube.Position.X);
+		for (int i = 0; i < 2000; i++)
+		{
+			tube.Position = new Vector2(-100, 0);
+			tube._PhysicsProcess(0);
+			var animation = Get<AnimatedSprite2D>("Tube1/Area2D/Hitbox/PortalAnim").Animation;
+			Assert.Equal(animation == "NoneEffect", Get<CollisionShape2D>("Tube1/Area2D/Hitbox").DebugColor.A == 0);
+			Assert.Equal(2000, tube.Position.X);
+			Assert.InRange(tube.Position.Y, 20, 620);
+			none += animation == "NoneEffect" ? 1 : 0;
+			seen.Add(animation);
+		}
+		Assert.InRange(none, 1400, 1800);
+		Assert.Equal(6, seen.Count);
+		StaticHolder.ChangeSpeedValue = 4;
+		Do("RestartButton", "1");
+		Assert.Equal(1, StaticHolder.ChangeSpeedValue);
+	}
+
+	[Fact]
+	public void PassingAGapScoresOnce()
+	{
+		Do("Click", "1");
+		Pass("Tube1", "NoneEffect");
+		Do("10");
+		Assert.Equal("1", Get<Label>("UI/Score").Text);
+	}
+
+	[Fact]
+	public void InvGravPortalFlipsGravitySoAClickThrowsTheBirdDown()
+	{
+		Do("Click", "1");
+		Pass("Tube1", "InvGrav");
+		Assert.True(Get<AnimatedSprite2D>("Bird/Texture").FlipV);
+		Do("Click", "1");
+		Assert.Equal(Bird.MaxSpeed, Get<Bird>("Bird").Velocity.Y);
+	}
+
+	[Fact]
+	public void SpeedPortalsActOnceAndOnlyAwayFromOneInAStep()
+	{
+		Do("Click", "1");
+		Pass("Tube1", "SpeedUp");
+		Pass("Tube2", "SpeedUp");
+		Assert.Equal(2, StaticHolder.ChangeSpeedValue);
+		Pass("Tube3", "SpeedDown");
+		Assert.Equal(1, StaticHolder.ChangeSpeedValue);
+	}
+
+	[Fact]
+	public void GravityPortalsActOnlyAwayFromOneInAStep()
+	{
+		Do("Click", "1");
+		Pass("Tube1", "GravDown");
+		Pass("Tube2", "GravDown");
+		Assert.Equal(0.5f, Get<Bird>("Bird").CGP);
+		Pass("Tube3", "GravUp");
+		Assert.Equal(1, Get<Bird>("Bird").CGP);
+	}
+
+	[Fact]
+	public void TouchingTheGroundOrATubeEndsTheRunAndSavesANewBest()
+	{
+		Do("Click", "1");
+		Get<Bird>("Bird").ChangeScore(3);
+		Do("90");
+		Assert.True(tree.Paused && Get<Panel>("UI/Pause").Visible);
+		tree = Start.Build();
+		Assert.Equal("3", Get<Label>("UI/BestScore").Text);
+		Do("Click", "1");
+		Get<Tube>("Tube1").Position = new Vector2(340, 500);
+		Do("1");
+		Assert.True(tree.Paused && Get<Panel>("UI/Pause").Visible);
+		Assert.Equal("3", File.ReadAllText(save).Trim());
 	}
 }
