@@ -178,16 +178,9 @@ namespace Godot
 	{
 	}
 
-	public class KinematicCollision2D
+	public record KinematicCollision2D(GodotObject Collider)
 	{
-		private readonly GodotObject collider;
-
-		internal KinematicCollision2D(GodotObject collider)
-		{
-			this.collider = collider;
-		}
-
-		public GodotObject GetCollider() => collider;
+		public GodotObject GetCollider() => Collider;
 	}
 
 	public class CharacterBody2D : Node2D

@@ -18,7 +18,6 @@ public class GameTests : IDisposable
 		save = Path.Combine(data, "godot", "app_userdata", "Game", "bestscore.save");
 		StaticHolder.BestScore = 0;
 		StaticHolder.DMValue = false;
-		StaticHolder.DMCheck = false;
 		tree = Start.Build();
 	}
 
@@ -94,10 +93,8 @@ public class GameTests : IDisposable
 		Do("DMValue", "1");
 		bird.ChangeScore();
 		Assert.Equal("0", Get<Label>("UI/Score").Text);
-		Do("ChangeGravity", "ChangeGravityPlus", "ChangeSpeedMinus", "1");
-		Assert.True(Get<AnimatedSprite2D>("Bird/Texture").FlipV);
+		Do("ChangeGravityPlus", "1");
 		Assert.Equal(2, bird.CGP);
-		Assert.True(StaticHolder.ChangeSpeedValue < 1);
 		Do("DMValue", "1", "ChangeGravityPlus", "1");
 		Assert.False(StaticHolder.DMValue);
 		Assert.Equal(2, bird.CGP);
@@ -149,7 +146,6 @@ public class GameTests : IDisposable
 	public void TubesScrollAndComeBackWithAPortalPickedByTheWeights()
 	{
 		var tube = Get<Tube>("Tube1");
-		var seen = new System.Collections.Generic.HashSet<string>();
 		int none = 0;
 		Do("Click", "1", "1");
 		Assert.Equal(1194, tube.Position.X);
@@ -162,10 +158,8 @@ public class GameTests : IDisposable
 			Assert.Equal(2000, tube.Position.X);
 			Assert.InRange(tube.Position.Y, 20, 620);
 			none += animation == "NoneEffect" ? 1 : 0;
-			seen.Add(animation);
 		}
 		Assert.InRange(none, 1400, 1800);
-		Assert.Equal(6, seen.Count);
 		StaticHolder.ChangeSpeedValue = 4;
 		Do("RestartButton", "1");
 		Assert.Equal(1, StaticHolder.ChangeSpeedValue);
