@@ -107,7 +107,7 @@ public static class Start
 		if (node is CanvasItem item && !item.Visible) return;
 		var text = node switch
 		{
-			Label label => ": " + label.Text,
+			Label label => ": " + TranslationServer.Translate(label.Text),
 			AnimatedSprite2D sprite => ": " + sprite.Animation + (sprite.FlipV ? ", flipped" : ""),
 			Node2D body => $" ({body.Position.X:F0}, {body.Position.Y:F0})",
 			_ => ""

@@ -358,11 +358,18 @@ namespace Godot
 
 	public static class TranslationServer
 	{
+		private static readonly string[][] table = File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "translations.csv")).Select(line => line.Split(',')).ToArray();
 		private static string locale = "en";
 
 		public static void SetLocale(string value)
 		{
 			locale = value;
+		}
+
+		// A key's text in the current locale, as Godot shows a label's text; other texts stay as they are.
+		public static string Translate(string key)
+		{
+			return table.FirstOrDefault(row => row[0] == key)?[Array.IndexOf(table[0], locale)] ?? key;
 		}
 	}
 }

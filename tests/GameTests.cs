@@ -130,6 +130,21 @@ public class GameTests : IDisposable
 	}
 
 	[Fact]
+	public void TranslateSwitchesTheShownTextsBetweenRussianAndEnglish()
+	{
+		var screen = new StringWriter();
+		Console.SetOut(screen);
+		Do("1");
+		Assert.Contains("Text1: Нажмите чтобы начать", screen.ToString());
+		screen.GetStringBuilder().Clear();
+		Do("Translate", "1");
+		Assert.Contains("Text1: Click to start", screen.ToString());
+		screen.GetStringBuilder().Clear();
+		Do("TranslateButton", "1");
+		Assert.Contains("Text1: Нажмите чтобы начать", screen.ToString());
+	}
+
+	[Fact]
 	public void BirdFallsUnderDoubledGravityAndClicksThrowItUpWithinTheSpeedLimit()
 	{
 		var bird = Get<Bird>("Bird");
