@@ -212,9 +212,9 @@ namespace Godot
 
 		public event Action<Node2D> BodyEntered;
 
-		internal void Flush()
+		internal void Flush(List<Node> nodes)
 		{
-			foreach (var body in GetTree().Root.Subtree().OfType<CharacterBody2D>())
+			foreach (var body in nodes.OfType<CharacterBody2D>())
 				if (!Overlaps(body))
 					inside.Remove(body);
 				else if (inside.Add(body))
@@ -253,7 +253,7 @@ namespace Godot
 		{
 			var nodes = Root.Subtree().ToList();
 			foreach (var area in nodes.OfType<Area2D>().Where(area => area.CanProcess()))
-				area.Flush();
+				area.Flush(nodes);
 			foreach (var node in nodes.Where(node => node.CanProcess()))
 				node._PhysicsProcess(Step);
 			foreach (var node in nodes.Where(node => node.CanProcess()))
@@ -338,8 +338,9 @@ namespace Godot
 
 		public static FileAccess Open(string path, ModeFlags flags)
 		{
-			Directory.CreateDirectory(Path.GetDirectoryName(Global(path)));
-			return new FileAccess(Global(path), flags);
+			var file = Global(path);
+			Directory.CreateDirectory(Path.GetDirectoryName(file));
+			return new FileAccess(file, flags);
 		}
 
 		public void StoreLine(string line)
