@@ -73,6 +73,8 @@ public class GameTests : IDisposable
 		fpbg.Position = new Vector2(-956, 540);
 		Do("2");
 		Assert.Equal(2880, fpbg.Position.X);
+		fpbg._Process(1 / 120.0);
+		Assert.Equal(2879, fpbg.Position.X, 3);
 	}
 
 	[Fact]
