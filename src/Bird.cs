@@ -73,8 +73,8 @@ public partial class Bird : CharacterBody2D
 		// and pauses the tree.
 		for (int i = 0; i < GetSlideCollisionCount(); i++)
 		{
-			var Collision = (StaticBody2D)GetSlideCollision(i).GetCollider();
-			if (Collision is Tube || Collision.Name == "Barrier2")
+			var Collider = (StaticBody2D)GetSlideCollision(i).GetCollider();
+			if (Collider is Tube || Collider.Name == "Barrier2")
 			{
 				if (Score > StaticHolder.BestScore) ChangeBestScore();
 				GetNode("/root/MainScene/UI").GetNode<Panel>("Pause").Visible = true;

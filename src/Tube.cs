@@ -52,13 +52,13 @@ public partial class Tube : StaticBody2D
 		{
 			// Cumulative pick: a roll of 0..80 gives None, 81..84 SpeedUp, 85..88 SpeedDown, and
 			// so on up to 100 for GravDown.
-			var Random = GD.Randi() % 101;
-			long summ = chances[0];
+			var Roll = GD.Randi() % 101;
+			long sum = chances[0];
 			int i = 0;
-			while (Random > summ)
+			while (Roll > sum)
 			{
 				i++;
-				summ += chances[i];
+				sum += chances[i];
 			}
 			effect = (Effect)i;
 			if (effect == Effect.None)
